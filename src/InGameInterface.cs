@@ -353,6 +353,20 @@ public class InGameInterface : GenericInterfaceController
 			SetNitroAnimator();
 			Singleton<LevelManager>.Instance.UseNitro();
 		}
+
+		// The pilot challenge's gearbox: pressing it takes the car out of gear, releasing it puts the
+		// next gear in.
+		if (button == manualShiftGearbox)
+		{
+			Singleton<LevelManager>.Instance.StartManualShiftGear();
+			UserInputManager.onButtonUp += ManualShiftGearboxReleased;
+		}
+	}
+
+	void ManualShiftGearboxReleased(GameObject button)
+	{
+		UserInputManager.onButtonUp -= ManualShiftGearboxReleased;
+		Singleton<LevelManager>.Instance.ManualShiftGear(true);
 	}
 
 	bool raceStart;
@@ -498,6 +512,7 @@ public class InGameInterface : GenericInterfaceController
 	{
 		base.OnDestroy();
 		UserInputManager.onButtonUp -= PerformButtonUpActions;
+		UserInputManager.onButtonUp -= ManualShiftGearboxReleased;
         AnimatorManager.onDoneAnimation -= AnimatorManager_onDoneAnimation;
 		onChangePadelColor -= InGameInterface_onChangePadelColor;
 	}

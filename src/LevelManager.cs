@@ -332,6 +332,12 @@ public class LevelManager : Singleton<LevelManager> { //  you can call: LevelMan
         {
             EnableGlow(true);
         }
+
+        // The first run has no intro to skip: the HUD shows and the Accelerate button waits at once.
+        if (!tutorialWasSeenIntro)
+        {
+            AccelerationButtonPressed(Vector2.zero);
+        }
     }
 
     public void AddSkipEvent()
@@ -405,7 +411,7 @@ public class LevelManager : Singleton<LevelManager> { //  you can call: LevelMan
     {
         isTutorial = true;
         finishParking.SetActive(false);
-        PrepareForRace();
+        LoadCarsForTutorial();
     }
 
     /// <summary>

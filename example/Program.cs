@@ -80,18 +80,11 @@ public class Program
 /// </summary>
 public class RaceHost
 {
-    static RaceHost current;
     static readonly Vector2 screenCenter = new Vector2(540, 960);
 
     TextWriter output;
     HashSet<GameObject> shownPopups = new HashSet<GameObject>();
     bool finishShown;
-
-    static RaceHost()
-    {
-        SceneManager.sceneLoaded += (scene, mode) => current.output.WriteLine("scene " + scene.name + " loaded");
-        PhotonNetwork.onSent += (method, args) => current.output.WriteLine("sent " + method + "(" + string.Join(", ", args) + ")");
-    }
 
     public RaceHost(TextWriter output)
     {
@@ -100,8 +93,9 @@ public class RaceHost
 
     public void Start(RaceOptions options)
     {
-        current = this;
         RaceScene.Load(options);
+        SceneManager.sceneLoaded += (scene, mode) => output.WriteLine("scene " + scene.name + " loaded");
+        PhotonNetwork.onSent += (method, args) => output.WriteLine("sent " + method + "(" + string.Join(", ", args) + ")");
         output.WriteLine("race: " + options.raceType + ", " + options.car + " tier " + options.tier + ", " + options.distance + " m" + (options.firstRun ? ", first run" : ""));
         Frame();
     }

@@ -25,11 +25,7 @@ public class Object
     public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
     public static void Destroy(Object obj) => Destroy(obj, 0f);
     public static void Destroy(Object obj, float t) { if (Alive(obj)) Engine.destroys.Add((obj, Time.time + t)); }
-    public static void DontDestroyOnLoad(Object target)
-    {
-        var g = target as GameObject ?? (target as Component)?.gameObject;
-        if (g != null) g.transform.root.gameObject.keep = true;
-    }
+    public static void DontDestroyOnLoad(Object target) { if ((target as GameObject ?? (target as Component)?.gameObject) is GameObject g) g.transform.root.gameObject.keep = true; }
     public static T FindObjectOfType<T>() where T : Object => (T)FindObjectOfType(typeof(T));
     public static Object FindObjectOfType(Type type) => Engine.Scene().SelectMany(g => g.comps).FirstOrDefault(type.IsInstanceOfType);
 }
@@ -50,20 +46,14 @@ public sealed class GameObject : Object
         comps.Add(transform = new Transform { gameObject = this });
         Engine.objects.Add(this);
     }
-    public void SetActive(bool value)
-    {
-        if (act == value) return;
-        act = value;
-        Engine.Refresh(this);
-    }
+    public void SetActive(bool value) { if (act == value) return; act = value; Engine.Refresh(this); }
     public T GetComponent<T>() => (T)(object)comps.FirstOrDefault(c => c is T);
     public Component GetComponent(Type type) => comps.FirstOrDefault(type.IsInstanceOfType);
     public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
-    public T GetComponentInChildren<T>(bool includeInactive = false)
+    public T GetComponentInChildren<T>()
     {
-        if (!includeInactive && !activeInHierarchy) return default;
-        var c = GetComponent<T>();
-        foreach (var k in transform.kids) if (c == null) c = k.gameObject.GetComponentInChildren<T>(includeInactive);
+        var c = activeInHierarchy ? GetComponent<T>() : default;
+        foreach (var k in transform.kids) if (c == null) c = k.gameObject.GetComponentInChildren<T>();
         return c;
     }
     public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -90,7 +80,7 @@ public class Component : Object
     public T GetComponent<T>() => gameObject.GetComponent<T>();
     public Component GetComponent(Type type) => gameObject.GetComponent(type);
     public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-    public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
+    public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
     public void SendMessage(string methodName) => gameObject.SendMessage(methodName);
     public void SendMessage(string methodName, object value) => gameObject.SendMessage(methodName, value);
 }
@@ -101,7 +91,7 @@ public class Behaviour : Component
     public bool enabled { get; set; } = true;
 }
 
-/// <summary>Base of game scripts: coroutines, delayed invokes.</summary>
+/// <summary>Base of game scripts.</summary>
 public class MonoBehaviour : Behaviour
 {
     public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCo(this, routine);
@@ -122,7 +112,7 @@ public class ScriptableObject : Object
     public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T), true);
 }
 
-/// <summary>Hierarchy node; world position = parent's world position + localPosition (no rotation/scale maths).</summary>
+/// <summary>Hierarchy node; world position = parent position + localPosition.</summary>
 public class Transform : Component
 {
     internal Transform p;
@@ -149,18 +139,8 @@ public class Transform : Component
     }
     public Transform GetChild(int index) => kids[index];
     public int GetSiblingIndex() => p == null ? 0 : p.kids.IndexOf(this);
-    public void SetSiblingIndex(int index)
-    {
-        if (p == null) return;
-        p.kids.Remove(this);
-        p.kids.Insert(Mathf.Clamp(index, 0, p.kids.Count), this);
-    }
-    public Transform Find(string n)
-    {
-        var t = this;
-        foreach (var s in n.Split('/')) if ((t = t.kids.Find(k => k.name == s)) == null) break;
-        return t;
-    }
+    public void SetSiblingIndex(int index) { if (p?.kids.Remove(this) == true) p.kids.Insert(Mathf.Clamp(index, 0, p.kids.Count), this); }
+    public Transform Find(string n) => kids.Find(k => k.name == n);
 }
 
 public sealed class SerializeField : Attribute { }

@@ -13,7 +13,7 @@ using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine;
 
-/// <summary>Host-side frame loop: the host calls Step/Run; messages are found by name via reflection.</summary>
+/// <summary>Host-driven frame loop (Step/Run), lifecycle messages by reflection.</summary>
 public static class Engine
 {
     public static float FrameStep = 1f / 60f;
@@ -47,8 +47,7 @@ public static class Engine
         {
             if (i.dead || (i.dead = !Object.Alive(i.o)) || Time.time + Eps < i.due) continue;
             if (i.rate < 0) i.dead = true; else i.due += i.rate;
-            if (Method(i.o.GetType(), i.m, 0) == null) Debug.LogError("Trying to Invoke method: " + i.m + " couldn't be called.");
-            else Call(i.o, i.m);
+            Call(i.o, i.m);
         }
         invokes.RemoveAll(i => i.dead);
         foreach (var co in coroutines.ToArray()) if (!co.done && co.frame != Time.frameCount) Tick(co, false);
@@ -122,8 +121,7 @@ public static class Engine
     internal static Coroutine StartCo(MonoBehaviour m, IEnumerator routine)
     {
         var c = new Coroutine { owner = m, frame = Time.frameCount };
-        c.stack.Push(routine);
-        coroutines.Add(c);
+        c.stack.Push(routine); coroutines.Add(c);
         Tick(c, true);
         return c;
     }
@@ -161,8 +159,9 @@ public static class Engine
         foreach (var (a, b) in pairs) CopyFields(a, b);
         if (pos != null) root.localPosition = pos.Value;
         if (rot != null) root.rotation = rot.Value;
+        var res = (Object)map[src];
         if (!loading) Wake(root.gameObject);
-        return (Object)map[src];
+        return res;
     }
     static GameObject Dup(GameObject s, Transform parent, List<(Component, Component)> pairs)
     {
@@ -184,7 +183,7 @@ public static class Engine
         return g;
     }
     internal static bool NonSer(FieldInfo f) => f.IsDefined(typeof(NonSerializedAttribute));
-    /// <summary>Copies what Unity serializes (all fields of stand-in types), remapping references into the source hierarchy.</summary>
+    // Copies what Unity serializes (all fields of stand-in types), remapping references into the source hierarchy.
     static void CopyFields(object a, object b)
     {
         for (var t = a.GetType(); t != typeof(object) && t != typeof(Object) && t != typeof(Component) && t != typeof(Behaviour)
@@ -207,20 +206,12 @@ public static class Engine
                 r = Delegate.Combine(r, x.Target is Object o && map.TryGetValue(o, out var n) ? Delegate.CreateDelegate(t, n, x.Method) : x);
             return r;
         }
-        if (v is Array a)
+        if (t.IsArray || t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
         {
-            var n = Array.CreateInstance(t.GetElementType(), a.Length);
-            for (int i = 0; i < a.Length; i++) n.SetValue(Copy(a.GetValue(i)), i);
-            return n;
-        }
-        var gen = t.IsGenericType ? t.GetGenericTypeDefinition() : null;
-        if (gen == typeof(List<>))
-        {
-            var l = (IList)Activator.CreateInstance(t);
-            foreach (var e in (IList)v) l.Add(Copy(e));
+            var l = (IList)(t.IsArray ? ((Array)v).Clone() : Activator.CreateInstance(t, v));
+            for (int i = 0; i < l.Count; i++) l[i] = Copy(l[i]);
             return l;
         }
-        if (gen == typeof(Dictionary<,>)) return Activator.CreateInstance(t, v);
         if (t.Assembly == Core || t.IsValueType && t.Assembly == Stub || !t.IsDefined(typeof(SerializableAttribute), false)) return v;
         var c = Activator.CreateInstance(t, true);
         CopyFields(v, c);
@@ -238,7 +229,7 @@ public sealed class WaitForSeconds : YieldInstruction
     public WaitForSeconds(float seconds) { this.seconds = seconds; }
 }
 
-/// <summary>Handle of a running coroutine; yield it to wait for its end.</summary>
+/// <summary>Running coroutine; yield it to wait for its end.</summary>
 public sealed class Coroutine : YieldInstruction
 {
     internal MonoBehaviour owner;
@@ -262,11 +253,11 @@ public static class Time
     internal static void Reset() { deltaTime = unscaledDeltaTime = time = unscaledTime = 0; frameCount = 0; timeScale = 1f; }
 }
 
-/// <summary>Assets by path: host-registered ones, else data files under BaseDirectory/Resources.</summary>
+/// <summary>Assets: host-registered, else files under BaseDirectory/Resources.</summary>
 public static class Resources
 {
     internal static readonly Dictionary<string, Object> registry = new();
-    /// <summary>Host side: registers an asset; a GameObject hierarchy becomes a prefab outside the scene.</summary>
+    /// <summary>Host side: a registered GameObject becomes a prefab outside the scene.</summary>
     public static void Register(string path, Object asset)
     {
         registry[path] = asset;
@@ -314,9 +305,9 @@ public static class Debug
     public static void LogError(object message) => Console.Error.WriteLine(message);
 }
 
-public enum KeyCode { None = 0, Return = 13, Escape = 27, Space = 32, Mouse0 = 323 }
+public enum KeyCode { None, Return, Escape, Space, Mouse0 }
 
-/// <summary>Pointer and key state; the host feeds it with Press/Release/PressKey between frames.</summary>
+/// <summary>Pointer/key state fed by the host between frames.</summary>
 public static class Input
 {
     static bool down, up, held;
@@ -329,7 +320,7 @@ public static class Input
     public static bool GetMouseButton(int button) => button == 0 && (held || down);
     public static bool GetKeyDown(KeyCode key) => keys.Contains(key) || key == KeyCode.Mouse0 && down;
     public static bool GetKey(KeyCode key) => keys.Contains(key) || key == KeyCode.Mouse0 && GetMouseButton(0);
-    /// <summary>Host side: the pointer goes down at position over uiTarget (null = open screen).</summary>
+    /// <summary>Host side: pointer down over uiTarget (null = open screen).</summary>
     public static void Press(Vector2 position, GameObject uiTarget) { mousePosition = position; down = held = true; target = uiTarget; }
     public static void Release() { up = true; held = false; }
     public static void PressKey(KeyCode key) => keys.Add(key);
@@ -337,7 +328,7 @@ public static class Input
     internal static void Reset() { EndFrame(); held = false; target = null; mousePosition = Vector3.zero; }
 }
 
-/// <summary>JSON of public and [SerializeField] fields (no properties), via System.Text.Json.</summary>
+/// <summary>JSON of public and [SerializeField] fields via System.Text.Json.</summary>
 public static class JsonUtility
 {
     static readonly JsonSerializerOptions plain = Options(false), pretty = Options(true);
@@ -363,7 +354,7 @@ public static class JsonUtility
     public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, plain);
 }
 
-/// <summary>Social platform (sign-in, achievements); no service exists here, so every call reports failure.</summary>
+/// <summary>Social platform; no service here, every call reports failure.</summary>
 public static class Social
 {
     public static ILocalUser localUser { get; } = new LocalUser();

@@ -29,7 +29,7 @@ public struct Vector3
     public static Vector3 one => new(1, 1, 1);
     public static Vector3 forward => new(0, 0, 1);
     public static Vector3 up => new(0, 1, 0);
-    public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
+    public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
     public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
     public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
     public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
@@ -51,7 +51,7 @@ public struct Vector3
     public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
 }
 
-/// <summary>Rotation; only stores its euler angles (no rotation maths).</summary>
+/// <summary>Rotation; stores euler angles only.</summary>
 [Serializable]
 public struct Quaternion
 {
@@ -89,7 +89,7 @@ public struct Color32
 /// <summary>Float maths helpers.</summary>
 public static class Mathf
 {
-    public const float PI = (float)Math.PI;
+    public const float PI = MathF.PI;
     public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
     public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
     public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0f;
@@ -104,11 +104,11 @@ public static class Mathf
     public static int Min(int a, int b) => a < b ? a : b;
     public static float Max(float a, float b) => a > b ? a : b;
     public static int Max(int a, int b) => a > b ? a : b;
-    public static float Sqrt(float f) => (float)Math.Sqrt(f);
-    public static float Sin(float f) => (float)Math.Sin(f);
-    public static float Cos(float f) => (float)Math.Cos(f);
-    public static float Pow(float f, float p) => (float)Math.Pow(f, p);
-    public static float Round(float f) => (float)Math.Round(f);
+    public static float Sqrt(float f) => MathF.Sqrt(f);
+    public static float Sin(float f) => MathF.Sin(f);
+    public static float Cos(float f) => MathF.Cos(f);
+    public static float Pow(float f, float p) => MathF.Pow(f, p);
+    public static float Round(float f) => MathF.Round(f);
     public static int RoundToInt(float f) => (int)Math.Round(f);
     public static int FloorToInt(float f) => (int)Math.Floor(f);
     public static int CeilToInt(float f) => (int)Math.Ceiling(f);
@@ -116,12 +116,12 @@ public static class Mathf
     public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8);
 }
 
-/// <summary>Seeded random numbers (Engine.Reset reseeds with 0).</summary>
+/// <summary>Seeded random numbers.</summary>
 public static class Random
 {
     static System.Random r = new System.Random(0);
     public static void InitState(int seed) => r = new System.Random(seed);
     public static float value => r.Next(16777217) / 16777216f;
-    public static int Range(int min, int max) => max > min ? r.Next(min, max) : max < min ? r.Next(max + 1, min + 1) : min;
+    public static int Range(int min, int max) => max > min ? r.Next(min, max) : min;
     public static float Range(float min, float max) => min + value * (max - min);
 }

@@ -20,7 +20,7 @@ public class Material : Object
     public Material(Material source) { shader = source.shader; color = source.color; name = source.name; }
 }
 
-/// <summary>Draws an object; material makes a per-renderer copy of sharedMaterial on first access.</summary>
+/// <summary>Draws an object; material copies sharedMaterial on first access.</summary>
 public class Renderer : Component
 {
     public bool enabled = true;
@@ -35,7 +35,7 @@ public class Renderer : Component
 /// <summary>Renderer of a mesh.</summary>
 public class MeshRenderer : Renderer { }
 
-/// <summary>A camera; main is the first enabled one on an active object.</summary>
+/// <summary>A camera; main = first enabled one.</summary>
 public class Camera : Behaviour
 {
     public float fieldOfView = 60f;
@@ -57,10 +57,10 @@ public class AudioClip : Object
 {
     public float length { get; private set; }
     public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-        new AudioClip { name = name, length = (float)lengthSamples / frequency };
+        new() { name = name, length = (float)lengthSamples / frequency };
 }
 
-/// <summary>Plays clips; a non-looping source stops once clip.length unscaled seconds have passed.</summary>
+/// <summary>Plays clips; non-looping ones stop after clip.length.</summary>
 public class AudioSource : Behaviour
 {
     public AudioClip clip;
@@ -73,13 +73,10 @@ public class AudioSource : Behaviour
     public void Stop() => playing = false;
     public void Pause() => playing = false;
     public void PlayOneShot(AudioClip clip) { }
-    void Update()
-    {
-        if (playing && !loop && Time.unscaledTime - start + 1e-4f >= (clip != null ? clip.length : 0f)) playing = false;
-    }
+    void Update() { if (playing && !loop && Time.unscaledTime - start + 1e-4f >= (clip != null ? clip.length : 0f)) playing = false; }
 }
 
-/// <summary>Animation state machine driven by host-set triggerStates; a state plays stateLength unscaled seconds.</summary>
+/// <summary>State machine driven by host-set triggerStates.</summary>
 public class Animator : Behaviour
 {
     public Dictionary<string, string> triggerStates = new();
@@ -106,12 +103,7 @@ public class Animator : Behaviour
     public float GetFloat(string name) => Get<float>(name);
     public bool GetBool(string name) => Get<bool>(name);
     T Get<T>(string name) => values.TryGetValue(name, out var v) && v is T x ? x : default;
-    void Update()
-    {
-        if (currentState == null) return;
-        elapsed += Time.unscaledDeltaTime;
-        if (elapsed + 1e-4f >= stateLength) Exit();
-    }
+    void Update() { if (currentState != null && (elapsed += Time.unscaledDeltaTime) + 1e-4f >= stateLength) Exit(); }
     void Exit()
     {
         var s = currentState;

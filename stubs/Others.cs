@@ -9,7 +9,7 @@ namespace UnityEngine.SceneManagement
 
     public enum LoadSceneMode { Single, Additive }
 
-    /// <summary>Scene switching: destroys the scene roots not kept by DontDestroyOnLoad.</summary>
+    /// <summary>Scene switching.</summary>
     public static class SceneManager
     {
         static string active = "";

@@ -5,7 +5,7 @@ using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
-/// <summary>Network state; calls for other clients go to sent and onSent.</summary>
+/// <summary>Network state; calls for other clients go to sent/onSent.</summary>
 public static class PhotonNetwork
 {
     public static bool connected, isMasterClient;
@@ -48,7 +48,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
         if ((me || target == PhotonTargets.All || target == PhotonTargets.AllBuffered) && !Run(methodName, parameters))
             Debug.LogError("PhotonView: no [PunRPC] method " + methodName);
     }
-    /// <summary>Host side: runs the [PunRPC] method as if sent by the other client, converting string args.</summary>
+    /// <summary>Host side: runs a [PunRPC] method as if from the other client.</summary>
     public void Receive(string methodName, params object[] args)
     {
         if (!Run(methodName, args ?? new object[0])) throw new MissingMethodException("No [PunRPC] method " + methodName);

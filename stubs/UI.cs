@@ -60,7 +60,7 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.EventSystems
 {
-    /// <summary>UI raycasts: the hit is the UI target of the last Input.Press.</summary>
+    /// <summary>UI raycasts hit the target of the last Input.Press.</summary>
     public class EventSystem
     {
         public static EventSystem current { get; set; } = new();

@@ -1,12 +1,160 @@
+using System;
 using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
 
 /// <summary>
-/// Placeholder until the profile screen is written.
+/// The engine's part of the save plugin's profile screen: builds the scene, turns input lines into
+/// typing, toggling and editor-wired button messages, and prints the fields after each line.
 /// </summary>
 public class SaveDemoHost
 {
+    public const int LevelCount = 2;
+
     TextWriter output;
-    public SaveDemoHost(TextWriter output) { this.output = output; }
-    public void Start(string dataPath) { }
-    public void Execute(string line) { }
+    /// <summary>The profile screen's component in the scene.</summary>
+    public AdvanncedTestSave screen;
+    /// <summary>The profile the screen works on, as chosen with ButtonClicked.</summary>
+    public string profileName = "Profile1";
+
+    public SaveDemoHost(TextWriter output)
+    {
+        this.output = output;
+    }
+
+    /// <summary>
+    /// The save file of the current profile.
+    /// </summary>
+    public string ProfilePath
+    {
+        get { return Application.persistentDataPath + "/" + profileName; }
+    }
+
+    public void Start(string dataPath)
+    {
+        Engine.Reset();
+        Directory.CreateDirectory(dataPath);
+        Application.persistentDataPath = dataPath;
+        profileName = "Profile1";
+
+        Engine.BeginLoad();
+        GameObject root = new GameObject("ProfileScreen");
+        screen = root.AddComponent<AdvanncedTestSave>();
+        screen.username = Child(root.transform, "Username").AddComponent<InputField>();
+        screen.levels = new EditorLevelComponents[LevelCount];
+        for (int i = 0; i < LevelCount; i++)
+        {
+            Transform level = Child(root.transform, "Level" + i).transform;
+            screen.levels[i] = new EditorLevelComponents();
+            screen.levels[i].completed = Child(level, "Completed").AddComponent<Toggle>();
+            screen.levels[i].time = Child(level, "Time").AddComponent<Text>();
+        }
+        Engine.EndLoad();
+        Engine.Step();
+        PrintFields();
+    }
+
+    public void Execute(string line)
+    {
+        string[] words = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0)
+        {
+            return;
+        }
+        int index;
+        switch (words[0])
+        {
+            case "type":
+                string typed = line.TrimStart();
+                screen.username.text = typed.Length > 5 ? typed.Substring(5) : "";
+                break;
+            case "type-time":
+                if (!TryLevel(words, out index))
+                {
+                    return;
+                }
+                screen.levels[index].time.text = words.Length > 2 ? words[2] : "";
+                break;
+            case "toggle":
+                if (!TryLevel(words, out index))
+                {
+                    return;
+                }
+                screen.levels[index].completed.isOn = !screen.levels[index].completed.isOn;
+                break;
+            case "send":
+                if (!Send(words))
+                {
+                    return;
+                }
+                break;
+            default:
+                output.WriteLine("unknown command: " + line);
+                return;
+        }
+        Engine.Step();
+        PrintFields();
+    }
+
+    /// <summary>
+    /// What a button wired in the editor does: SendMessage on the profile screen.
+    /// </summary>
+    bool Send(string[] words)
+    {
+        if (words.Length < 2)
+        {
+            output.WriteLine("usage: send METHOD [ARG]");
+            return false;
+        }
+        GameObject target = GameObject.Find("ProfileScreen");
+        try
+        {
+            if (words.Length > 2)
+            {
+                target.SendMessage(words[1], words[2]);
+            }
+            else
+            {
+                target.SendMessage(words[1]);
+            }
+        }
+        catch (Exception e) when (e is MissingMethodException || e is FormatException || e is OverflowException || e is IndexOutOfRangeException)
+        {
+            output.WriteLine("send " + words[1] + " failed: " + e.Message);
+            return false;
+        }
+        if (words[1] == "ButtonClicked")
+        {
+            profileName = words[2];
+        }
+        return true;
+    }
+
+    bool TryLevel(string[] words, out int index)
+    {
+        if (words.Length > 1 && int.TryParse(words[1], out index) && index >= 0 && index < LevelCount)
+        {
+            return true;
+        }
+        index = -1;
+        output.WriteLine("no level " + (words.Length > 1 ? words[1] : "given") + ", levels are 0 to " + (LevelCount - 1));
+        return false;
+    }
+
+    void PrintFields()
+    {
+        string line = "name " + screen.username.text;
+        for (int i = 0; i < LevelCount; i++)
+        {
+            line += " | level " + i + ": completed " + screen.levels[i].completed.isOn + " time " + screen.levels[i].time.text;
+        }
+        output.WriteLine(line + " | file " + profileName + (File.Exists(ProfilePath) ? " exists" : " missing"));
+    }
+
+    static GameObject Child(Transform parent, string name)
+    {
+        GameObject child = new GameObject(name);
+        child.transform.SetParent(parent, false);
+        return child;
+    }
 }

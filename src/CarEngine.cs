@@ -27,6 +27,7 @@ public class CarEngine
     private float velocity;
     private float acceleration;
     private float launchRPM;
+    private float launchTimer;
     private float launchFactor = 1;
     private float skidTime;
 
@@ -53,6 +54,7 @@ public class CarEngine
     public void Launch(float rpm)
     {
         launchRPM = rpm;
+        launchTimer = 1;
         int optimum = OptimumGearShift[0];
         skidTime = rpm > optimum ? 0.5f + 3 * (rpm - optimum) / MaxRPM : 0;
         launchFactor = Mathf.Clamp(rpm / optimum, 0.3f, 1);
@@ -133,8 +135,9 @@ public class CarEngine
 
         float ratio = properties.gearbox.gearRatios[gearNumber - 1] * finalDrive;
         float wheelRPM = velocity / (2 * Mathf.PI * properties.wheelRadius) * 60 * ratio;
-        // The clutch slips at the launch RPM until the wheels catch up with it.
-        bool launching = gearNumber == 1 && wheelRPM < launchRPM;
+        // The clutch slips at the launch RPM for a second at most, or until the wheels catch up.
+        launchTimer -= deltaTime;
+        bool launching = launchTimer > 0 && wheelRPM < launchRPM;
         engineRPM = Mathf.Clamp(launching ? launchRPM : wheelRPM, properties.idleRPM, MaxRPM);
 
         float force = 0;

@@ -85,18 +85,18 @@ public class AchievementsManager
 }
 
 /// <summary>
-/// Opens the in-race tutorial popups; a tap on the button they point at closes them.
+/// Opens the in-race tutorial popups; a press of the button they point at closes them.
 /// </summary>
 public class TutorialManager
 {
     private static GameObject openTutorial;
 
+    /// <summary>
+    /// Opens the tutorial's popup in place of the one still open.
+    /// </summary>
     public void ShowInterfaceTutorial(TutorialTypes tutorial)
     {
-        if (openTutorial != null)
-        {
-            return;
-        }
+        TriggerInterfaceTutorialDone();
         AssetsLoaderManager assetsLoader = GameManager.Instance.AssetsLoader;
         openTutorial = assetsLoader.Load(tutorial.ToString(), assetsLoader.currentInterface.GetComponent<GenericInterfaceController>());
     }

@@ -29,8 +29,10 @@ public static class Engine
     static Dictionary<object, object> map;
     const float Eps = 1e-4f;
 
+    /// <summary>Forgets the scene, its objects counting as destroyed, without calling anything.</summary>
     public static void Reset()
     {
+        foreach (var g in objects) { g.dead = true; g.comps.ForEach(c => c.dead = true); }
         objects.Clear(); destroys.Clear(); coroutines.Clear(); invokes.Clear(); loading = false;
         Resources.registry.Clear(); Time.Reset(); Input.Reset(); PhotonNetwork.Reset(); SceneManager.Reset(); Random.InitState(0);
     }

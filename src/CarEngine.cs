@@ -145,6 +145,12 @@ public class CarEngine
         {
             float t = engineRPM / MaxRPM;
             force = torque * powerMultiplier * (0.5f + t - 0.6f * t * t) * ratio / properties.wheelRadius;
+            // Past the gear's optimum the power falls away towards the rev limiter.
+            int optimum = OptimumGearShift[gearNumber];
+            if (optimum > 0 && engineRPM > optimum)
+            {
+                force *= Mathf.Clamp01((MaxRPM - engineRPM) / (MaxRPM - optimum));
+            }
             if (launching)
             {
                 force *= launchFactor;

@@ -29,10 +29,10 @@ public static class Engine
     static Dictionary<object, object> map;
     const float Eps = 1e-4f;
 
-    /// <summary>Forgets the scene, its objects counting as destroyed, without calling anything.</summary>
+    /// <summary>Ends the scene as quitting does (OnDestroy runs), and forgets all state.</summary>
     public static void Reset()
     {
-        foreach (var g in objects) { g.dead = true; g.comps.ForEach(c => c.dead = true); }
+        foreach (var g in objects.ToArray()) Kill(g);
         objects.Clear(); destroys.Clear(); coroutines.Clear(); invokes.Clear(); loading = false;
         Resources.registry.Clear(); Time.Reset(); Input.Reset(); PhotonNetwork.Reset(); SceneManager.Reset(); Random.InitState(0);
     }

@@ -1203,9 +1203,10 @@ public class LevelManager : Singleton<LevelManager> { //  you can call: LevelMan
         else
         {
             // The first car to reach raceDistance decides the race: playerWinTheRace and
-            // botWinTheRace are each set only while both are still false. The player branch runs
-            // before the bot loop in the same frame, so a tie goes to the player.
-            if (playerCarScript.Distance >= raceDistance && !botWinTheRace && !playerWinTheRace)
+            // botWinTheRace are each set only while both are still false, except that a time trial
+            // is judged on the player's time whatever the bots did. The player branch runs before
+            // the bot loop in the same frame, so a tie goes to the player.
+            if (playerCarScript.Distance >= raceDistance && (!botWinTheRace || GameStatus.lastRaceType == RaceTypes.TimeTrial) && !playerWinTheRace)
             {
                 if (GameStatus.lastRaceType != RaceTypes.TimeTrial)
                 {

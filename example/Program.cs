@@ -205,9 +205,9 @@ public class RaceHost
         Speedometer speedometer = hud.GetSpeedometer();
         string time = hud.playerTime.gameObject.activeSelf ? hud.playerTime.text : "target " + hud.targetTimeText.text;
         output.WriteLine(string.Format(CultureInfo.InvariantCulture,
-            "[{0:F2} s] time {1} | speed {2} gear {3} rpm {4:F0} | shift '{5}' start '{6}' | player {7:F1} m {8} km/h nitro {9:F1} s | leading bot {10:F1} m {11} km/h",
+            "[{0:F2} s{12}] time {1} | speed {2} gear {3} rpm {4:F0} | shift '{5}' start '{6}' | player {7:F1} m {8} km/h nitro {9:F1} s | leading bot {10:F1} m {11} km/h | {13} view",
             Time.time, time, speedometer.speedText.text, speedometer.gearNumberText.text, player.EngineRPM, hud.shiftText.text, hud.startLaunchText.text,
-            player.Distance, player.VelocityKMH, player.NitroTime, leader.Distance, leader.VelocityKMH));
+            player.Distance, player.VelocityKMH, player.NitroTime, leader.Distance, leader.VelocityKMH, Time.timeScale == 0 ? " PAUSED" : "", player.interior.activeSelf ? "interior" : "exterior"));
     }
 
     /// <summary>

@@ -15,6 +15,9 @@ public class FirstRunTests
         race.WaitUntil(() => race.output.ToString().Contains("popup TutorialAccPedalPopup loaded"), 6);
         Assert.True(demoCars.All(bot => bot == null));
         Assert.Equal("PorschePanamera2017", race.Level.botScript.Single().name);
+        race.Do("down Menu", "up Menu", "down Camera", "up Camera");
+        Assert.Equal(1, Time.timeScale);
+        Assert.True(race.Car.interior.activeSelf);
 
         // The countdown waits until the needle has been held in the perfect zone for half a second.
         while (LevelManager.timeToStartRace < 0.5f)

@@ -63,7 +63,7 @@ public class Program
                 case "--bot-upgrades": options.botUpgrades = int.Parse(value); break;
                 case "--nitro": options.nitro = int.Parse(value); break;
                 case "--target": options.targetTime = float.Parse(value, CultureInfo.InvariantCulture); break;
-                case "--online": options.online = true; options.master = value == "master"; break;
+                case "--online": options.online = true; options.master = value == "master"; options.raceType = RaceTypes.Multiplayer; break;
                 case "--players": options.players = int.Parse(value); break;
                 case "--data": options.dataPath = value; break;
                 default: throw new ArgumentException("unknown option " + args[i]);
@@ -85,6 +85,7 @@ public class RaceHost
     TextWriter output;
     HashSet<GameObject> shownPopups = new HashSet<GameObject>();
     bool finishShown;
+    string lastPositionSent = "";
 
     public RaceHost(TextWriter output)
     {
@@ -95,9 +96,25 @@ public class RaceHost
     {
         RaceScene.Load(options);
         SceneManager.sceneLoaded += (scene, mode) => output.WriteLine("scene " + scene.name + " loaded");
-        PhotonNetwork.onSent += (method, args) => output.WriteLine("sent " + method + "(" + string.Join(", ", args) + ")");
+        PhotonNetwork.onSent += Sent;
         output.WriteLine("race: " + options.raceType + ", " + options.car + " tier " + options.tier + ", " + options.distance + " m" + (options.firstRun ? ", first run" : ""));
         Frame();
+    }
+
+    /// <summary>
+    /// Prints what goes to the other clients; positions, sent ten times a second, only with the HUD.
+    /// </summary>
+    void Sent(string method, object[] args)
+    {
+        string message = "sent " + method + "(" + string.Join(", ", args) + ")";
+        if (method == "UpdatePosition")
+        {
+            lastPositionSent = " | " + message;
+        }
+        else
+        {
+            output.WriteLine(message);
+        }
     }
 
     public void Execute(string line)
@@ -207,7 +224,8 @@ public class RaceHost
         output.WriteLine(string.Format(CultureInfo.InvariantCulture,
             "[{0:F2} s{12}] time {1} | speed {2} gear {3} rpm {4:F0} | shift '{5}' start '{6}' | player {7:F1} m {8} km/h nitro {9:F1} s | leading bot {10:F1} m {11} km/h | {13} view",
             Time.time, time, speedometer.speedText.text, speedometer.gearNumberText.text, player.EngineRPM, hud.shiftText.text, hud.startLaunchText.text,
-            player.Distance, player.VelocityKMH, player.NitroTime, leader.Distance, leader.VelocityKMH, Time.timeScale == 0 ? " PAUSED" : "", player.interior.activeSelf ? "interior" : "exterior"));
+            player.Distance, player.VelocityKMH, player.NitroTime, leader.Distance, leader.VelocityKMH, Time.timeScale == 0 ? " PAUSED" : "", player.interior.activeSelf ? "interior" : "exterior") + lastPositionSent);
+        lastPositionSent = "";
     }
 
     /// <summary>

@@ -210,7 +210,8 @@ public class RaceScene
         hud.playerTime = TextObject(ui, "PlayerTime");
         hud.targetTimeObj = Child(ui, "TargetTime");
         hud.targetTimeText = TextObject(hud.targetTimeObj, "TargetTimeText");
-        hud.earlyColor = hud.lateColor = new Color32(255, 40, 40, 255);
+        hud.earlyColor = new Color32(255, 160, 0, 255);
+        hud.lateColor = new Color32(255, 40, 40, 255);
         hud.goodColor = new Color32(40, 120, 255, 255);
         hud.perfectColor = new Color32(40, 255, 40, 255);
         SetField(hud, "padelColor", new InGameInterface.PadelColor[]

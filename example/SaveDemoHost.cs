@@ -61,31 +61,31 @@ public class SaveDemoHost
         {
             return;
         }
-        int index;
         switch (words[0])
         {
             case "type":
-                string typed = line.TrimStart();
-                screen.username.text = typed.Length > 5 ? typed.Substring(5) : "";
+                screen.username.text = line.TrimStart().Substring(4).TrimStart();
                 break;
             case "type-time":
-                if (!TryLevel(words, out index))
-                {
-                    return;
-                }
-                screen.levels[index].time.text = words.Length > 2 ? words[2] : "";
+                screen.levels[int.Parse(words[1])].time.text = words[2];
                 break;
             case "toggle":
-                if (!TryLevel(words, out index))
-                {
-                    return;
-                }
-                screen.levels[index].completed.isOn = !screen.levels[index].completed.isOn;
+                Toggle completed = screen.levels[int.Parse(words[1])].completed;
+                completed.isOn = !completed.isOn;
                 break;
             case "send":
-                if (!Send(words))
+                // What a button wired in the editor does: SendMessage on the profile screen.
+                if (words.Length > 2)
                 {
-                    return;
+                    screen.SendMessage(words[1], words[2]);
+                }
+                else
+                {
+                    screen.SendMessage(words[1]);
+                }
+                if (words[1] == "ButtonClicked")
+                {
+                    profileName = words[2];
                 }
                 break;
             default:
@@ -94,51 +94,6 @@ public class SaveDemoHost
         }
         Engine.Step();
         PrintFields();
-    }
-
-    /// <summary>
-    /// What a button wired in the editor does: SendMessage on the profile screen.
-    /// </summary>
-    bool Send(string[] words)
-    {
-        if (words.Length < 2)
-        {
-            output.WriteLine("usage: send METHOD [ARG]");
-            return false;
-        }
-        GameObject target = GameObject.Find("ProfileScreen");
-        try
-        {
-            if (words.Length > 2)
-            {
-                target.SendMessage(words[1], words[2]);
-            }
-            else
-            {
-                target.SendMessage(words[1]);
-            }
-        }
-        catch (Exception e) when (e is MissingMethodException || e is FormatException || e is OverflowException || e is IndexOutOfRangeException)
-        {
-            output.WriteLine("send " + words[1] + " failed: " + e.Message);
-            return false;
-        }
-        if (words[1] == "ButtonClicked")
-        {
-            profileName = words[2];
-        }
-        return true;
-    }
-
-    bool TryLevel(string[] words, out int index)
-    {
-        if (words.Length > 1 && int.TryParse(words[1], out index) && index >= 0 && index < LevelCount)
-        {
-            return true;
-        }
-        index = -1;
-        output.WriteLine("no level " + (words.Length > 1 ? words[1] : "given") + ", levels are 0 to " + (LevelCount - 1));
-        return false;
     }
 
     void PrintFields()

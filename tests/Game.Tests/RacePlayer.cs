@@ -71,7 +71,7 @@ public class RacePlayer
     /// Shifts up at rpmBelowOptimum under each gear's optimum, uses nitro in third gear, and waits
     /// for the results popup.
     /// </summary>
-    public void DriveToResults(float rpmBelowOptimum)
+    public void DriveToResults(float rpmBelowOptimum, Action afterShift = null)
     {
         while (Car.GearNumber < Car.NrOfGears && Car.Distance < Level.GetRaceDistance())
         {
@@ -82,6 +82,10 @@ public class RacePlayer
                 break;
             }
             Do("down ShiftUp", "up ShiftUp");
+            if (afterShift != null)
+            {
+                afterShift();
+            }
             WaitUntil(() => Car.GearNumber != gear, 2);
             if (gear == 2)
             {

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 public class RaceTests
@@ -47,8 +48,8 @@ public class RaceTests
     }
 
     /// <summary>
-    /// Shifts at a fixed distance below each optimum: perfect and good shifts are paid, and shifting
-    /// far too early or past the optimum is slower than a perfect race.
+    /// Shifts at a fixed distance below each optimum: the speedometer shows the band, perfect and good
+    /// shifts are paid, and shifting far too early or past the optimum is slower than a perfect race.
     /// </summary>
     [Fact]
     public void ShiftsAreRatedByBandAndBadShiftsCostTime()
@@ -58,7 +59,9 @@ public class RaceTests
         {
             RacePlayer race = new RacePlayer(new RaceOptions());
             race.Launch(0.69f);
-            race.DriveToResults(band.Item1);
+            Speedometer speedometer = race.Hud.GetSpeedometer();
+            Color32 zone = band.Item1 == 300 ? speedometer.perfectColor : band.Item1 == 800 ? speedometer.goodColor : band.Item1 > 0 ? speedometer.earlyColor : speedometer.lateColor;
+            race.DriveToResults(band.Item1, () => Assert.Equal((Color)zone, speedometer.speedText.color));
             Assert.Equal(band.Item2, race.Hud.shiftText.text);
             Assert.Equal(band.Item3, race.Level.GetPerfectShiftPrize());
             Assert.Equal(band.Item4, race.Level.GetGoodShiftPrize());

@@ -12,8 +12,11 @@ public class RaceTests
         race.Status.achievementProperties[(int)PropetyToCount.PerfectStarts] = 9;
         race.Launch(0.69f);
         Assert.Equal("PERFECT START", race.Hud.startLaunchText.text);
-        race.DriveToResults(300);
+        // The proximity sensor shows only while the player leads by less than 10 m.
+        List<bool> proximity = new List<bool>();
+        race.DriveToResults(300, () => proximity.Add(race.Hud.proximitySensor.gameObject.activeSelf));
         race.Do("wait 1.1");
+        Assert.Equal(new[] { false, false, true }, proximity);
 
         Assert.Contains("finish canvas: WIN", race.output.ToString());
         Assert.True(race.Level.PlayerWin());

@@ -2,126 +2,153 @@
 using System;
 using System.Globalization;
 
-namespace UnityEngine;
-
-/// <summary>2D vector.</summary>
-[Serializable]
-public struct Vector2
+namespace UnityEngine
 {
-    public float x, y;
-    public Vector2(float x, float y) { this.x = x; this.y = y; }
-    public static Vector2 zero => new(0, 0);
-    public static Vector2 one => new(1, 1);
-    public static Vector2 operator +(Vector2 a, Vector2 b) => new(a.x + b.x, a.y + b.y);
-    public static Vector2 operator -(Vector2 a, Vector2 b) => new(a.x - b.x, a.y - b.y);
-    public static Vector2 operator *(Vector2 a, float d) => new(a.x * d, a.y * d);
-    public static implicit operator Vector2(Vector3 v) => new(v.x, v.y);
-    public static implicit operator Vector3(Vector2 v) => new(v.x, v.y, 0);
-}
-
-/// <summary>3D vector.</summary>
-[Serializable]
-public struct Vector3
-{
-    public float x, y, z;
-    public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-    public static Vector3 zero => new(0, 0, 0);
-    public static Vector3 one => new(1, 1, 1);
-    public static Vector3 forward => new(0, 0, 1);
-    public static Vector3 up => new(0, 1, 0);
-    public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
-    public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-    public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
-    public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
+    /// <summary>2D vector.</summary>
+    [Serializable]
+    public struct Vector2
     {
-        var d = target - current;
-        var m = d.magnitude;
-        return m <= maxDistanceDelta || m == 0 ? target : current + d / m * maxDistanceDelta;
+        public float x, y;
+        public Vector2(float x, float y)
+        {
+            this.x = x;
+            this.y = y;
+        }
+        public static Vector2 zero => new(0, 0);
+        public static Vector2 one => new(1, 1);
+        public static Vector2 operator +(Vector2 a, Vector2 b) => new(a.x + b.x, a.y + b.y);
+        public static Vector2 operator -(Vector2 a, Vector2 b) => new(a.x - b.x, a.y - b.y);
+        public static Vector2 operator *(Vector2 a, float d) => new(a.x * d, a.y * d);
+        public static implicit operator Vector2(Vector3 v) => new(v.x, v.y);
+        public static implicit operator Vector3(Vector2 v) => new(v.x, v.y, 0);
     }
-    public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
-    public static Vector3 operator -(Vector3 a, Vector3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
-    public static Vector3 operator -(Vector3 a) => new(-a.x, -a.y, -a.z);
-    public static Vector3 operator *(Vector3 a, float d) => new(a.x * d, a.y * d, a.z * d);
-    public static Vector3 operator *(float d, Vector3 a) => a * d;
-    public static Vector3 operator /(Vector3 a, float d) => new(a.x / d, a.y / d, a.z / d);
-    public static bool operator ==(Vector3 a, Vector3 b) { var d = a - b; return d.x * d.x + d.y * d.y + d.z * d.z < 1e-10f; }
-    public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
-    public override bool Equals(object o) => o is Vector3 v && x == v.x && y == v.y && z == v.z;
-    public override int GetHashCode() => (x, y, z).GetHashCode();
-    public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
-}
 
-/// <summary>Rotation; stores euler angles only.</summary>
-[Serializable]
-public struct Quaternion
-{
-    public Vector3 eulerAngles;
-    public static Quaternion identity => default;
-    public static Quaternion Euler(float x, float y, float z) => new() { eulerAngles = new Vector3(x, y, z) };
-    public static Quaternion Euler(Vector3 euler) => new() { eulerAngles = euler };
-}
+    /// <summary>3D vector.</summary>
+    [Serializable]
+    public struct Vector3
+    {
+        public float x, y, z;
+        public Vector3(float x, float y, float z)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+        }
+        public static Vector3 zero => new(0, 0, 0);
+        public static Vector3 one => new(1, 1, 1);
+        public static Vector3 forward => new(0, 0, 1);
+        public static Vector3 up => new(0, 1, 0);
+        public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
+        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
+        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
+        public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
+        {
+            var d = target - current;
+            var m = d.magnitude;
+            return m <= maxDistanceDelta || m == 0 ? target : current + d / m * maxDistanceDelta;
+        }
+        public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
+        public static Vector3 operator -(Vector3 a, Vector3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
+        public static Vector3 operator -(Vector3 a) => new(-a.x, -a.y, -a.z);
+        public static Vector3 operator *(Vector3 a, float d) => new(a.x * d, a.y * d, a.z * d);
+        public static Vector3 operator *(float d, Vector3 a) => a * d;
+        public static Vector3 operator /(Vector3 a, float d) => new(a.x / d, a.y / d, a.z / d);
+        public static bool operator ==(Vector3 a, Vector3 b)
+        {
+            var d = a - b;
+            return d.x * d.x + d.y * d.y + d.z * d.z < 1e-10f;
+        }
+        public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
+        public override bool Equals(object o) => o is Vector3 v && x == v.x && y == v.y && z == v.z;
+        public override int GetHashCode() => (x, y, z).GetHashCode();
+        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
+    }
 
-/// <summary>RGBA color with float components.</summary>
-[Serializable]
-public struct Color
-{
-    public float r, g, b, a;
-    public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-    public Color(float r, float g, float b) : this(r, g, b, 1f) { }
-    public static Color white => new(1, 1, 1);
-    public static Color black => new(0, 0, 0);
-    public static Color red => new(1, 0, 0);
-    public static Color green => new(0, 1, 0);
-    public static Color clear => new(0, 0, 0, 0);
-}
+    /// <summary>Rotation; stores euler angles only.</summary>
+    [Serializable]
+    public struct Quaternion
+    {
+        public Vector3 eulerAngles;
+        public static Quaternion identity => default;
+        public static Quaternion Euler(float x, float y, float z) => new() { eulerAngles = new Vector3(x, y, z) };
+        public static Quaternion Euler(Vector3 euler) => new() { eulerAngles = euler };
+    }
 
-/// <summary>RGBA color with byte components.</summary>
-[Serializable]
-public struct Color32
-{
-    public byte r, g, b, a;
-    public Color32(byte r, byte g, byte b, byte a) { this.r = r; this.g = g; this.b = b; this.a = a; }
-    public static implicit operator Color(Color32 c) => new(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
-    public static implicit operator Color32(Color c) => new(B(c.r), B(c.g), B(c.b), B(c.a));
-    static byte B(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255f);
-}
+    /// <summary>RGBA color with float components.</summary>
+    [Serializable]
+    public struct Color
+    {
+        public float r, g, b, a;
+        public Color(float r, float g, float b, float a)
+        {
+            this.r = r;
+            this.g = g;
+            this.b = b;
+            this.a = a;
+        }
+        public Color(float r, float g, float b) : this(r, g, b, 1f) { }
+        public static Color white => new(1, 1, 1);
+        public static Color black => new(0, 0, 0);
+        public static Color red => new(1, 0, 0);
+        public static Color green => new(0, 1, 0);
+        public static Color clear => new(0, 0, 0, 0);
+    }
 
-/// <summary>Float maths helpers.</summary>
-public static class Mathf
-{
-    public const float PI = MathF.PI;
-    public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-    public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
-    public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0f;
-    public static float MoveTowards(float current, float target, float maxDelta) =>
-        Math.Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
-    public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
-    public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
-    public static float Clamp01(float value) => Clamp(value, 0f, 1f);
-    public static float Abs(float f) => Math.Abs(f);
-    public static int Abs(int i) => Math.Abs(i);
-    public static float Min(float a, float b) => a < b ? a : b;
-    public static int Min(int a, int b) => a < b ? a : b;
-    public static float Max(float a, float b) => a > b ? a : b;
-    public static int Max(int a, int b) => a > b ? a : b;
-    public static float Sqrt(float f) => MathF.Sqrt(f);
-    public static float Sin(float f) => MathF.Sin(f);
-    public static float Cos(float f) => MathF.Cos(f);
-    public static float Pow(float f, float p) => MathF.Pow(f, p);
-    public static float Round(float f) => MathF.Round(f);
-    public static int RoundToInt(float f) => (int)Math.Round(f);
-    public static int FloorToInt(float f) => (int)Math.Floor(f);
-    public static int CeilToInt(float f) => (int)Math.Ceiling(f);
-    public static float Sign(float f) => f >= 0f ? 1f : -1f;
-    public static bool Approximately(float a, float b) => Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8);
-}
+    /// <summary>RGBA color with byte components.</summary>
+    [Serializable]
+    public struct Color32
+    {
+        public byte r, g, b, a;
+        public Color32(byte r, byte g, byte b, byte a)
+        {
+            this.r = r;
+            this.g = g;
+            this.b = b;
+            this.a = a;
+        }
+        public static implicit operator Color(Color32 c) => new(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f);
+        public static implicit operator Color32(Color c) => new(B(c.r), B(c.g), B(c.b), B(c.a));
+        static byte B(float f) => (byte)Math.Round(Mathf.Clamp01(f) * 255f);
+    }
 
-/// <summary>Seeded random numbers.</summary>
-public static class Random
-{
-    static System.Random r = new System.Random(0);
-    public static void InitState(int seed) => r = new System.Random(seed);
-    public static float value => r.Next(16777217) / 16777216f;
-    public static int Range(int min, int max) => max > min ? r.Next(min, max) : min;
-    public static float Range(float min, float max) => min + value * (max - min);
+    /// <summary>Float maths helpers.</summary>
+    public static class Mathf
+    {
+        public const float PI = MathF.PI;
+        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+        public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
+        public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0f;
+        public static float MoveTowards(float current, float target, float maxDelta) =>
+            Math.Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
+        public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
+        public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
+        public static float Clamp01(float value) => Clamp(value, 0f, 1f);
+        public static float Abs(float f) => Math.Abs(f);
+        public static int Abs(int i) => Math.Abs(i);
+        public static float Min(float a, float b) => a < b ? a : b;
+        public static int Min(int a, int b) => a < b ? a : b;
+        public static float Max(float a, float b) => a > b ? a : b;
+        public static int Max(int a, int b) => a > b ? a : b;
+        public static float Sqrt(float f) => MathF.Sqrt(f);
+        public static float Sin(float f) => MathF.Sin(f);
+        public static float Cos(float f) => MathF.Cos(f);
+        public static float Pow(float f, float p) => MathF.Pow(f, p);
+        public static float Round(float f) => MathF.Round(f);
+        public static int RoundToInt(float f) => (int)Math.Round(f);
+        public static int FloorToInt(float f) => (int)Math.Floor(f);
+        public static int CeilToInt(float f) => (int)Math.Ceiling(f);
+        public static float Sign(float f) => f >= 0f ? 1f : -1f;
+        public static bool Approximately(float a, float b) =>
+            Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8);
+    }
+
+    /// <summary>Seeded random numbers.</summary>
+    public static class Random
+    {
+        static System.Random r = new System.Random(0);
+        public static void InitState(int seed) => r = new System.Random(seed);
+        public static float value => r.Next(16777217) / 16777216f;
+        public static int Range(int min, int max) => max > min ? r.Next(min, max) : min;
+        public static float Range(float min, float max) => min + value * (max - min);
+    }
 }

@@ -5,7 +5,10 @@ using UnityEngine.Events;
 namespace UnityEngine.SceneManagement
 {
     /// <summary>A loaded scene.</summary>
-    public struct Scene { public string name; }
+    public struct Scene
+    {
+        public string name;
+    }
 
     public enum LoadSceneMode { Single, Additive }
 
@@ -17,11 +20,21 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() => new() { name = active };
         public static void LoadScene(string sceneName)
         {
-            foreach (var g in Engine.objects.ToArray()) if (g.transform.parent == null && !g.keep) Object.Destroy(g);
+            foreach (var g in Engine.objects.ToArray())
+            {
+                if (g.transform.parent == null && !g.keep)
+                {
+                    Object.Destroy(g);
+                }
+            }
             active = sceneName;
             sceneLoaded?.Invoke(GetActiveScene(), LoadSceneMode.Single);
         }
-        internal static void Reset() { active = ""; sceneLoaded = null; }
+        internal static void Reset()
+        {
+            active = "";
+            sceneLoaded = null;
+        }
     }
 }
 
@@ -45,7 +58,10 @@ namespace MKGlowSystem
 namespace UnityStandardAssets.ImageEffects
 {
     /// <summary>Motion blur image effect.</summary>
-    public class MotionBlur : UnityEngine.MonoBehaviour { public float blurAmount = 0.8f; }
+    public class MotionBlur : UnityEngine.MonoBehaviour
+    {
+        public float blurAmount = 0.8f;
+    }
 }
 
 /// <summary>Planar reflection effect; only enabled matters.</summary>

@@ -22,14 +22,25 @@ public static class PhotonNetwork
     public static void Disconnect() => connected = false;
     internal static void Send(string method, object[] args)
     {
-        sent.Add(method + "(" + string.Join(", ", args.Select(a => a == null ? "null" : Convert.ToString(a, CultureInfo.InvariantCulture))) + ")");
+        sent.Add(method + "("
+            + string.Join(", ", args.Select(a => a == null ? "null" : Convert.ToString(a, CultureInfo.InvariantCulture)))
+            + ")");
         onSent?.Invoke(method, args);
     }
-    internal static void Reset() { connected = isMasterClient = false; room = new(); sent.Clear(); onSent = null; }
+    internal static void Reset()
+    {
+        connected = isMasterClient = false;
+        room = new();
+        sent.Clear();
+        onSent = null;
+    }
 }
 
 /// <summary>The joined room.</summary>
-public class Room { public int MaxPlayers = 2, PlayerCount = 2; }
+public class Room
+{
+    public int MaxPlayers = 2, PlayerCount = 2;
+}
 
 public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered }
 
@@ -44,14 +55,22 @@ public class PhotonView : UnityEngine.MonoBehaviour
     {
         parameters ??= new object[0];
         bool master = target == PhotonTargets.MasterClient, me = master && PhotonNetwork.isMasterClient;
-        if (!me) PhotonNetwork.Send(methodName, parameters);
+        if (!me)
+        {
+            PhotonNetwork.Send(methodName, parameters);
+        }
         if ((me || target == PhotonTargets.All || target == PhotonTargets.AllBuffered) && !Run(methodName, parameters))
+        {
             Debug.LogError("PhotonView: no [PunRPC] method " + methodName);
+        }
     }
     /// <summary>Host side: runs a [PunRPC] method as if from the other client.</summary>
     public void Receive(string methodName, params object[] args)
     {
-        if (!Run(methodName, args ?? new object[0])) throw new MissingMethodException("No [PunRPC] method " + methodName);
+        if (!Run(methodName, args ?? new object[0]))
+        {
+            throw new MissingMethodException("No [PunRPC] method " + methodName);
+        }
     }
     bool Run(string name, object[] args)
     {
@@ -59,9 +78,14 @@ public class PhotonView : UnityEngine.MonoBehaviour
         foreach (var c in GetComponents<UnityEngine.MonoBehaviour>())
         {
             var m = Engine.Method(c.GetType(), name, args.Length) ?? Engine.Method(c.GetType(), name, args.Length + 1);
-            if (m == null || !m.IsDefined(typeof(PunRPC), true)) continue;
+            if (m == null || !m.IsDefined(typeof(PunRPC), true))
+            {
+                continue;
+            }
             any = true;
-            Engine.Invoke(m, c, m.GetParameters().Select((p, i) => i < args.Length ? Engine.Conv(args[i], p.ParameterType) : new PhotonMessageInfo()).ToArray());
+            Engine.Invoke(m, c, m.GetParameters()
+                .Select((p, i) => i < args.Length ? Engine.Conv(args[i], p.ParameterType) : new PhotonMessageInfo())
+                .ToArray());
         }
         return any;
     }
@@ -78,4 +102,7 @@ public class PhotonStream
 }
 
 /// <summary>Information about a received RPC.</summary>
-public struct PhotonMessageInfo { public double timestamp; }
+public struct PhotonMessageInfo
+{
+    public double timestamp;
+}

@@ -13,21 +13,54 @@ namespace UnityEngine
 namespace UnityEngine.UI
 {
     /// <summary>Base of drawn UI elements.</summary>
-    public class Graphic : Behaviour { public Color color = Color.white; }
+    public class Graphic : Behaviour
+    {
+        public Color color = Color.white;
+    }
+
     /// <summary>UI label.</summary>
-    public class Text : Graphic { public string text = ""; public int fontSize = 14; }
+    public class Text : Graphic
+    {
+        public string text = "";
+        public int fontSize = 14;
+    }
+
     /// <summary>UI image.</summary>
-    public class Image : Graphic { public float fillAmount = 1f; public Sprite sprite; }
+    public class Image : Graphic
+    {
+        public float fillAmount = 1f;
+        public Sprite sprite;
+    }
+
     /// <summary>Base of interactive UI elements.</summary>
-    public class Selectable : Behaviour { public bool interactable = true; }
+    public class Selectable : Behaviour
+    {
+        public bool interactable = true;
+    }
+
     /// <summary>Clickable button.</summary>
-    public class Button : Selectable { public UnityEvent onClick = new(); }
+    public class Button : Selectable
+    {
+        public UnityEvent onClick = new();
+    }
+
     /// <summary>On/off switch.</summary>
-    public class Toggle : Selectable { public bool isOn; }
+    public class Toggle : Selectable
+    {
+        public bool isOn;
+    }
+
     /// <summary>Value slider.</summary>
-    public class Slider : Selectable { public float value, minValue, maxValue = 1f; }
+    public class Slider : Selectable
+    {
+        public float value, minValue, maxValue = 1f;
+    }
+
     /// <summary>Text entry field.</summary>
-    public class InputField : Selectable { public string text = ""; }
+    public class InputField : Selectable
+    {
+        public string text = "";
+    }
 }
 
 namespace UnityEngine.Events
@@ -44,7 +77,13 @@ namespace UnityEngine.Events
         readonly List<UnityAction> calls = new();
         public void AddListener(UnityAction call) => calls.Add(call);
         public void RemoveListener(UnityAction call) => calls.Remove(call);
-        public void Invoke() { foreach (var c in calls.ToArray()) c(); }
+        public void Invoke()
+        {
+            foreach (var c in calls.ToArray())
+            {
+                c();
+            }
+        }
     }
 
     /// <summary>One-argument event with listeners.</summary>
@@ -54,7 +93,13 @@ namespace UnityEngine.Events
         readonly List<UnityAction<T0>> calls = new();
         public void AddListener(UnityAction<T0> call) => calls.Add(call);
         public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
-        public void Invoke(T0 arg0) { foreach (var c in calls.ToArray()) c(arg0); }
+        public void Invoke(T0 arg0)
+        {
+            foreach (var c in calls.ToArray())
+            {
+                c(arg0);
+            }
+        }
     }
 }
 
@@ -66,7 +111,10 @@ namespace UnityEngine.EventSystems
         public static EventSystem current { get; set; } = new();
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
-            if (IsPointerOverGameObject()) raycastResults.Add(new RaycastResult { gameObject = Input.target });
+            if (IsPointerOverGameObject())
+            {
+                raycastResults.Add(new RaycastResult { gameObject = Input.target });
+            }
         }
         public bool IsPointerOverGameObject() => Input.target != null && Input.target.activeInHierarchy;
     }
@@ -79,5 +127,8 @@ namespace UnityEngine.EventSystems
     }
 
     /// <summary>One UI raycast hit.</summary>
-    public struct RaycastResult { public GameObject gameObject; }
+    public struct RaycastResult
+    {
+        public GameObject gameObject;
+    }
 }

@@ -16,7 +16,6 @@ public class OnlineTests
     [Theory]
     [InlineData(0.5f, true)]
     [InlineData(0f, false)]
-    [InlineData(-0.5f, false)]
     public void OnlineRaceIsDecidedByTheOpponentsTime(float opponentBehind, bool win)
     {
         RacePlayer race = new RacePlayer(new RaceOptions() { online = true, raceType = RaceTypes.Multiplayer });

@@ -40,14 +40,14 @@ public class SaveDemoHost
         Engine.BeginLoad();
         GameObject root = new GameObject("ProfileScreen");
         screen = root.AddComponent<AdvanncedTestSave>();
-        screen.username = Child(root.transform, "Username").AddComponent<InputField>();
+        screen.username = RaceScene.Child(root, "Username").AddComponent<InputField>();
         screen.levels = new EditorLevelComponents[LevelCount];
         for (int i = 0; i < LevelCount; i++)
         {
-            Transform level = Child(root.transform, "Level" + i).transform;
+            GameObject level = RaceScene.Child(root, "Level" + i);
             screen.levels[i] = new EditorLevelComponents();
-            screen.levels[i].completed = Child(level, "Completed").AddComponent<Toggle>();
-            screen.levels[i].time = Child(level, "Time").AddComponent<Text>();
+            screen.levels[i].completed = RaceScene.Child(level, "Completed").AddComponent<Toggle>();
+            screen.levels[i].time = RaceScene.Child(level, "Time").AddComponent<Text>();
         }
         Engine.EndLoad();
         Engine.Step();
@@ -104,12 +104,5 @@ public class SaveDemoHost
             line += " | level " + i + ": completed " + screen.levels[i].completed.isOn + " time " + screen.levels[i].time.text;
         }
         output.WriteLine(line + " | file " + profileName + (File.Exists(ProfilePath) ? " exists" : " missing"));
-    }
-
-    static GameObject Child(Transform parent, string name)
-    {
-        GameObject child = new GameObject(name);
-        child.transform.SetParent(parent, false);
-        return child;
     }
 }

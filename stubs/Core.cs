@@ -52,7 +52,6 @@ namespace UnityEngine
         public bool activeSelf => act;
         public bool activeInHierarchy => act && (transform.p == null || transform.p.gameObject.activeInHierarchy);
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -69,20 +68,7 @@ namespace UnityEngine
             Engine.Refresh(this);
         }
         public T GetComponent<T>() => (T)(object)comps.FirstOrDefault(c => c is T);
-        public Component GetComponent(Type type) => comps.FirstOrDefault(type.IsInstanceOfType);
         public T[] GetComponents<T>() => comps.OfType<T>().ToArray();
-        public T GetComponentInChildren<T>()
-        {
-            var c = activeInHierarchy ? GetComponent<T>() : default;
-            foreach (var k in transform.kids)
-            {
-                if (c == null)
-                {
-                    c = k.gameObject.GetComponentInChildren<T>();
-                }
-            }
-            return c;
-        }
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {
@@ -108,9 +94,7 @@ namespace UnityEngine
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(Type type) => gameObject.GetComponent(type);
         public T[] GetComponents<T>() => gameObject.GetComponents<T>();
-        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public void SendMessage(string methodName) => gameObject.SendMessage(methodName);
         public void SendMessage(string methodName, object value) => gameObject.SendMessage(methodName, value);
     }
@@ -135,13 +119,6 @@ namespace UnityEngine
                 }
             }
         }
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                routine.done = true;
-            }
-        }
         public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, -1f);
         public void InvokeRepeating(string methodName, float time, float repeatRate) =>
             Engine.invokes.Add(new Engine.Inv { o = this, m = methodName, due = Time.time + time, rate = repeatRate });
@@ -156,8 +133,6 @@ namespace UnityEngine
                 }
             }
         }
-        public bool IsInvoking(string methodName) => Engine.invokes.Exists(i => !i.dead && i.o == this && i.m == methodName);
-        public static void print(object message) => Debug.Log(message);
     }
 
     /// <summary>Data asset outside any GameObject.</summary>
@@ -179,7 +154,7 @@ namespace UnityEngine
         public Vector3 localScale { get; set; } = Vector3.one;
         Vector3 Origin => p == null ? Vector3.zero : p.position;
         public Vector3 position { get => Origin + localPosition; set => localPosition = value - Origin; }
-        public Transform parent { get => p; set => SetParent(value, true); }
+        public Transform parent => p;
         public Transform root => p == null ? this : p.root;
         public int childCount => kids.Count;
         public void SetParent(Transform parent) => SetParent(parent, true);
@@ -195,7 +170,6 @@ namespace UnityEngine
             Engine.Refresh(gameObject);
         }
         public Transform GetChild(int index) => kids[index];
-        public int GetSiblingIndex() => p == null ? 0 : p.kids.IndexOf(this);
         public void SetSiblingIndex(int index)
         {
             if (p?.kids.Remove(this) == true)
@@ -203,28 +177,9 @@ namespace UnityEngine
                 p.kids.Insert(Mathf.Clamp(index, 0, p.kids.Count), this);
             }
         }
-        public Transform Find(string n) => kids.Find(k => k.name == n);
     }
 
     public sealed class SerializeField : Attribute { }
-    public sealed class HideInInspector : Attribute { }
-    public sealed class HeaderAttribute : Attribute
-    {
-        public HeaderAttribute(string header) { }
-    }
-    public sealed class RangeAttribute : Attribute
-    {
-        public RangeAttribute(float min, float max) { }
-    }
-    public sealed class TooltipAttribute : Attribute
-    {
-        public TooltipAttribute(string tooltip) { }
-    }
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class RequireComponent : Attribute
-    {
-        public RequireComponent(Type type) { }
-    }
     public sealed class CreateAssetMenuAttribute : Attribute
     {
         public string fileName { get; set; }

@@ -61,13 +61,6 @@ namespace UnityEngine
             loading = false;
             objects.ToList().ForEach(g => Wake(g, false));
         }
-        public static void Run(float seconds)
-        {
-            for (int i = Mathf.RoundToInt(seconds / FrameStep); i > 0; i--)
-            {
-                Step();
-            }
-        }
 
         public static void Step()
         {
@@ -553,7 +546,7 @@ namespace UnityEngine
         public static TextAsset FromBytes(byte[] data) => new(new StreamReader(new MemoryStream(data)).ReadToEnd()) { bytes = data };
     }
 
-    /// <summary>Application paths and control.</summary>
+    /// <summary>Application paths.</summary>
     public static class Application
     {
         static string path;
@@ -567,43 +560,37 @@ namespace UnityEngine
             }
             set => path = value;
         }
-        public static void Quit() { }
     }
 
     /// <summary>Console logging.</summary>
     public static class Debug
     {
         public static void Log(object message) => Console.Out.WriteLine(message);
-        public static void LogWarning(object message) => Console.Out.WriteLine(message);
         public static void LogError(object message) => Console.Error.WriteLine(message);
     }
 
-    public enum KeyCode { None, Return, Escape, Space, Mouse0 }
+    public enum KeyCode { None, Escape }
 
     /// <summary>Pointer/key state fed by the host between frames.</summary>
     public static class Input
     {
-        static bool down, up, held;
+        static bool down, up;
         static readonly HashSet<KeyCode> keys = new();
         internal static GameObject target;
         public static Vector3 mousePosition { get; private set; }
-        public static int touchCount => held || down ? 1 : 0;
         public static bool GetMouseButtonDown(int button) => button == 0 && down;
         public static bool GetMouseButtonUp(int button) => button == 0 && up;
-        public static bool GetMouseButton(int button) => button == 0 && (held || down);
-        public static bool GetKeyDown(KeyCode key) => keys.Contains(key) || key == KeyCode.Mouse0 && down;
-        public static bool GetKey(KeyCode key) => keys.Contains(key) || key == KeyCode.Mouse0 && GetMouseButton(0);
+        public static bool GetKeyDown(KeyCode key) => keys.Contains(key);
         /// <summary>Host side: pointer down over uiTarget (null = open screen).</summary>
         public static void Press(Vector2 position, GameObject uiTarget)
         {
             mousePosition = position;
-            down = held = true;
+            down = true;
             target = uiTarget;
         }
         public static void Release()
         {
             up = true;
-            held = false;
         }
         public static void PressKey(KeyCode key) => keys.Add(key);
         internal static void EndFrame()
@@ -614,7 +601,6 @@ namespace UnityEngine
         internal static void Reset()
         {
             EndFrame();
-            held = false;
             target = null;
             mousePosition = Vector3.zero;
         }
@@ -666,8 +652,6 @@ namespace UnityEngine
         public static void ReportProgress(string achievementID, double progress, Action<bool> callback) => callback?.Invoke(false);
         class LocalUser : ILocalUser
         {
-            public bool authenticated => false;
-            public string userName => "";
             public void Authenticate(Action<bool> callback) => callback?.Invoke(false);
         }
     }

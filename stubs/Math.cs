@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine value types and maths (Unity engine API): Vector2/3, Quaternion, Color, Color32, Mathf, Random.
 using System;
-using System.Globalization;
 
 namespace UnityEngine
 {
@@ -15,10 +14,6 @@ namespace UnityEngine
             this.y = y;
         }
         public static Vector2 zero => new(0, 0);
-        public static Vector2 one => new(1, 1);
-        public static Vector2 operator +(Vector2 a, Vector2 b) => new(a.x + b.x, a.y + b.y);
-        public static Vector2 operator -(Vector2 a, Vector2 b) => new(a.x - b.x, a.y - b.y);
-        public static Vector2 operator *(Vector2 a, float d) => new(a.x * d, a.y * d);
         public static implicit operator Vector2(Vector3 v) => new(v.x, v.y);
         public static implicit operator Vector3(Vector2 v) => new(v.x, v.y, 0);
     }
@@ -36,11 +31,7 @@ namespace UnityEngine
         }
         public static Vector3 zero => new(0, 0, 0);
         public static Vector3 one => new(1, 1, 1);
-        public static Vector3 forward => new(0, 0, 1);
-        public static Vector3 up => new(0, 1, 0);
         public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
-        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => a + (b - a) * Mathf.Clamp01(t);
         public static Vector3 MoveTowards(Vector3 current, Vector3 target, float maxDistanceDelta)
         {
             var d = target - current;
@@ -49,9 +40,7 @@ namespace UnityEngine
         }
         public static Vector3 operator +(Vector3 a, Vector3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new(a.x - b.x, a.y - b.y, a.z - b.z);
-        public static Vector3 operator -(Vector3 a) => new(-a.x, -a.y, -a.z);
         public static Vector3 operator *(Vector3 a, float d) => new(a.x * d, a.y * d, a.z * d);
-        public static Vector3 operator *(float d, Vector3 a) => a * d;
         public static Vector3 operator /(Vector3 a, float d) => new(a.x / d, a.y / d, a.z / d);
         public static bool operator ==(Vector3 a, Vector3 b)
         {
@@ -61,7 +50,6 @@ namespace UnityEngine
         public static bool operator !=(Vector3 a, Vector3 b) => !(a == b);
         public override bool Equals(object o) => o is Vector3 v && x == v.x && y == v.y && z == v.z;
         public override int GetHashCode() => (x, y, z).GetHashCode();
-        public override string ToString() => string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1})", x, y, z);
     }
 
     /// <summary>Rotation; stores euler angles only.</summary>
@@ -70,8 +58,6 @@ namespace UnityEngine
     {
         public Vector3 eulerAngles;
         public static Quaternion identity => default;
-        public static Quaternion Euler(float x, float y, float z) => new() { eulerAngles = new Vector3(x, y, z) };
-        public static Quaternion Euler(Vector3 euler) => new() { eulerAngles = euler };
     }
 
     /// <summary>RGBA color with float components.</summary>
@@ -88,10 +74,8 @@ namespace UnityEngine
         }
         public Color(float r, float g, float b) : this(r, g, b, 1f) { }
         public static Color white => new(1, 1, 1);
-        public static Color black => new(0, 0, 0);
         public static Color red => new(1, 0, 0);
         public static Color green => new(0, 1, 0);
-        public static Color clear => new(0, 0, 0, 0);
     }
 
     /// <summary>RGBA color with byte components.</summary>
@@ -116,30 +100,16 @@ namespace UnityEngine
     {
         public const float PI = MathF.PI;
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static float LerpUnclamped(float a, float b, float t) => a + (b - a) * t;
-        public static float InverseLerp(float a, float b, float value) => a != b ? Clamp01((value - a) / (b - a)) : 0f;
         public static float MoveTowards(float current, float target, float maxDelta) =>
             Math.Abs(target - current) <= maxDelta ? target : current + Sign(target - current) * maxDelta;
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
         public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
         public static float Clamp01(float value) => Clamp(value, 0f, 1f);
         public static float Abs(float f) => Math.Abs(f);
-        public static int Abs(int i) => Math.Abs(i);
         public static float Min(float a, float b) => a < b ? a : b;
-        public static int Min(int a, int b) => a < b ? a : b;
         public static float Max(float a, float b) => a > b ? a : b;
-        public static int Max(int a, int b) => a > b ? a : b;
-        public static float Sqrt(float f) => MathF.Sqrt(f);
-        public static float Sin(float f) => MathF.Sin(f);
-        public static float Cos(float f) => MathF.Cos(f);
-        public static float Pow(float f, float p) => MathF.Pow(f, p);
-        public static float Round(float f) => MathF.Round(f);
         public static int RoundToInt(float f) => (int)Math.Round(f);
-        public static int FloorToInt(float f) => (int)Math.Floor(f);
-        public static int CeilToInt(float f) => (int)Math.Ceiling(f);
         public static float Sign(float f) => f >= 0f ? 1f : -1f;
-        public static bool Approximately(float a, float b) =>
-            Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8);
     }
 
     /// <summary>Seeded random numbers.</summary>

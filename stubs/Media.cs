@@ -1,7 +1,6 @@
 // Stand-in for UnityEngine rendering, audio and animation (Unity engine API); no device, they only keep state.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -32,7 +31,6 @@ namespace UnityEngine
     /// <summary>Draws an object; material copies sharedMaterial on first access.</summary>
     public class Renderer : Component
     {
-        public bool enabled = true;
         public Material sharedMaterial;
         [NonSerialized] Material own;
         public Material material
@@ -45,31 +43,25 @@ namespace UnityEngine
                 }
                 return sharedMaterial;
             }
-            set => own = sharedMaterial = value;
         }
     }
     /// <summary>Renderer of a mesh.</summary>
     public class MeshRenderer : Renderer { }
 
-    /// <summary>A camera; main = first enabled one.</summary>
+    /// <summary>A camera.</summary>
     public class Camera : Behaviour
     {
         public float fieldOfView = 60f;
-        public static Camera main => (Camera)Engine.Scene().SelectMany(g => g.comps).FirstOrDefault(c => c is Camera k && k.enabled);
     }
 
     /// <summary>3D text.</summary>
     public class TextMesh : Component
     {
         public string text;
-        public Color color = Color.white;
     }
 
     /// <summary>Immediate-mode GUI style.</summary>
-    public class GUIStyle
-    {
-        public int fontSize;
-    }
+    public class GUIStyle { }
 
     /// <summary>Sound data; only its length matters here.</summary>
     public class AudioClip : Object
@@ -94,8 +86,6 @@ namespace UnityEngine
             start = Time.unscaledTime;
         }
         public void Stop() => playing = false;
-        public void Pause() => playing = false;
-        public void PlayOneShot(AudioClip clip) { }
         void Update()
         {
             if (playing && !loop && Time.unscaledTime - start + 1e-4f >= (clip != null ? clip.length : 0f))
@@ -113,7 +103,6 @@ namespace UnityEngine
         public List<StateMachineBehaviour> behaviours = new();
         public string lastTrigger, currentState;
         [NonSerialized] float elapsed;
-        [NonSerialized] readonly Dictionary<string, object> values = new();
 
         public void SetTrigger(string name)
         {
@@ -128,19 +117,9 @@ namespace UnityEngine
             }
             currentState = s;
             elapsed = 0f;
-            foreach (var b in behaviours.ToArray())
-            {
-                b.OnStateEnter(this, new AnimatorStateInfo(s), 0);
-            }
         }
-        public void ResetTrigger(string name) { }
-        public void SetInteger(string name, int value) => values[name] = value;
-        public void SetFloat(string name, float value) => values[name] = value;
-        public void SetBool(string name, bool value) => values[name] = value;
-        public int GetInteger(string name) => Get<int>(name);
-        public float GetFloat(string name) => Get<float>(name);
-        public bool GetBool(string name) => Get<bool>(name);
-        T Get<T>(string name) => values.TryGetValue(name, out var v) && v is T x ? x : default;
+        public void SetInteger(string name, int value) { }
+        public void SetFloat(string name, float value) { }
         void Update()
         {
             if (currentState != null && (elapsed += Time.unscaledDeltaTime) + 1e-4f >= stateLength)
@@ -170,7 +149,6 @@ namespace UnityEngine
     /// <summary>Script attached to animator states.</summary>
     public class StateMachineBehaviour : ScriptableObject
     {
-        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 }

@@ -10,7 +10,7 @@ namespace UnityEngine.SceneManagement
         public string name;
     }
 
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     /// <summary>Scene switching.</summary>
     public static class SceneManager
@@ -43,8 +43,6 @@ namespace UnityEngine.SocialPlatforms
     /// <summary>The signed-in user of a social platform.</summary>
     public interface ILocalUser
     {
-        bool authenticated { get; }
-        string userName { get; }
         void Authenticate(Action<bool> callback);
     }
 }
@@ -58,10 +56,7 @@ namespace MKGlowSystem
 namespace UnityStandardAssets.ImageEffects
 {
     /// <summary>Motion blur image effect.</summary>
-    public class MotionBlur : UnityEngine.MonoBehaviour
-    {
-        public float blurAmount = 0.8f;
-    }
+    public class MotionBlur : UnityEngine.MonoBehaviour { }
 }
 
 /// <summary>Planar reflection effect; only enabled matters.</summary>

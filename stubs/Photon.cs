@@ -42,7 +42,7 @@ public class Room
     public int MaxPlayers = 2, PlayerCount = 2;
 }
 
-public enum PhotonTargets { All, Others, MasterClient, AllBuffered, OthersBuffered }
+public enum PhotonTargets { All, Others, MasterClient }
 
 /// <summary>Marks methods callable through PhotonView.RPC.</summary>
 [AttributeUsage(AttributeTargets.Method)]
@@ -59,7 +59,7 @@ public class PhotonView : UnityEngine.MonoBehaviour
         {
             PhotonNetwork.Send(methodName, parameters);
         }
-        if ((me || target == PhotonTargets.All || target == PhotonTargets.AllBuffered) && !Run(methodName, parameters))
+        if ((me || target == PhotonTargets.All) && !Run(methodName, parameters))
         {
             Debug.LogError("PhotonView: no [PunRPC] method " + methodName);
         }
@@ -96,13 +96,9 @@ public class PhotonStream
 {
     readonly Queue<object> data = new();
     public bool isWriting;
-    public PhotonStream(bool write) { isWriting = write; }
     public void SendNext(object obj) => data.Enqueue(obj);
     public object ReceiveNext() => data.Dequeue();
 }
 
 /// <summary>Information about a received RPC.</summary>
-public struct PhotonMessageInfo
-{
-    public double timestamp;
-}
+public struct PhotonMessageInfo { }

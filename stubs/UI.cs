@@ -1,8 +1,6 @@
 // Stand-in for UnityEngine.UI, UnityEngine.Events and UnityEngine.EventSystems (Unity engine API).
-using System;
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
-using UnityEngine.Events;
 
 namespace UnityEngine
 {
@@ -22,7 +20,6 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         public string text = "";
-        public int fontSize = 14;
     }
 
     /// <summary>UI image.</summary>
@@ -39,10 +36,7 @@ namespace UnityEngine.UI
     }
 
     /// <summary>Clickable button.</summary>
-    public class Button : Selectable
-    {
-        public UnityEvent onClick = new();
-    }
+    public class Button : Selectable { }
 
     /// <summary>On/off switch.</summary>
     public class Toggle : Selectable
@@ -53,7 +47,7 @@ namespace UnityEngine.UI
     /// <summary>Value slider.</summary>
     public class Slider : Selectable
     {
-        public float value, minValue, maxValue = 1f;
+        public float value;
     }
 
     /// <summary>Text entry field.</summary>
@@ -65,42 +59,9 @@ namespace UnityEngine.UI
 
 namespace UnityEngine.Events
 {
-    public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
     public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-
-    /// <summary>Parameterless event with listeners.</summary>
-    [Serializable]
-    public class UnityEvent
-    {
-        readonly List<UnityAction> calls = new();
-        public void AddListener(UnityAction call) => calls.Add(call);
-        public void RemoveListener(UnityAction call) => calls.Remove(call);
-        public void Invoke()
-        {
-            foreach (var c in calls.ToArray())
-            {
-                c();
-            }
-        }
-    }
-
-    /// <summary>One-argument event with listeners.</summary>
-    [Serializable]
-    public class UnityEvent<T0>
-    {
-        readonly List<UnityAction<T0>> calls = new();
-        public void AddListener(UnityAction<T0> call) => calls.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => calls.Remove(call);
-        public void Invoke(T0 arg0)
-        {
-            foreach (var c in calls.ToArray())
-            {
-                c(arg0);
-            }
-        }
-    }
 }
 
 namespace UnityEngine.EventSystems
@@ -108,7 +69,7 @@ namespace UnityEngine.EventSystems
     /// <summary>UI raycasts hit the target of the last Input.Press.</summary>
     public class EventSystem
     {
-        public static EventSystem current { get; set; } = new();
+        public static EventSystem current { get; } = new();
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             if (IsPointerOverGameObject())

@@ -76,15 +76,16 @@ public class SoundLoaderManager : MonoBehaviour
 public class SpecialSounds
 {
     public AudioClip clip;
-    public AudioClip secondClip;
     public AudioSource source;
     public SoundLoaderManager manager;
     private float volume = 1;
 
+    /// <summary>
+    /// The second clip is not played; callers pass null.
+    /// </summary>
     public SpecialSounds(AudioClip _clip, AudioClip _secondClip = null)
     {
         this.clip = _clip;
-        this.secondClip = _secondClip;
     }
 
     public void PlaySound()

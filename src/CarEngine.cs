@@ -48,15 +48,15 @@ public class CarEngine
     }
 
     /// <summary>
-    /// Puts the car in first gear at the pedal's RPM. Above the launch optimum the wheels spin for a
-    /// while; below it the car bogs until the clutch has caught.
+    /// Puts the car in first gear at the pedal's RPM. Every launch breaks the tyres loose for a moment,
+    /// above the launch optimum for a while; below it the car bogs until the clutch has caught.
     /// </summary>
     public void Launch(float rpm)
     {
         launchRPM = rpm;
         launchTimer = 1;
         int optimum = OptimumGearShift[0];
-        skidTime = rpm > optimum ? 0.5f + 3 * (rpm - optimum) / MaxRPM : 0;
+        skidTime = rpm > optimum ? 0.5f + 3 * (rpm - optimum) / MaxRPM : 0.1f;
         launchFactor = Mathf.Clamp(rpm / optimum, 0.3f, 1);
         SetGear(1);
     }

@@ -25,8 +25,9 @@ public class FirstRunTests
             Assert.False(race.Hud.countdown.activeSelf);
             race.Do("down Accelerate", "wait 1.3", "up Accelerate", "wait 2");
         }
-        race.Do("down Accelerate");
+        race.Do("down Accelerate", "up Accelerate", "wait 2.1", "down Accelerate");
         race.WaitUntil(() => race.Car.driving, 4);
+        Assert.Equal("PERFECT START", race.Hud.startLaunchText.text);
 
         race.WaitUntil(() => GameObject.Find("TutorialShiftGearPopup") != null, 10);
         race.WaitUntil(() => GameObject.Find("TutorialForceShiftGearPopup") != null, 2);

@@ -39,7 +39,15 @@ public class Program
         string line;
         while ((line = Console.ReadLine()) != null)
         {
-            execute(line);
+            try
+            {
+                execute(line);
+            }
+            catch (Exception e) when (e is ArgumentException || e is FormatException || e is MissingMethodException)
+            {
+                // A mistyped line: a name the scene doesn't have, or an RPC's wrong arguments.
+                Console.WriteLine(line + ": " + e.Message);
+            }
         }
         return 0;
     }
@@ -149,7 +157,7 @@ public class RaceHost
                 PrintStatus();
                 break;
             case "send":
-                GameObject target = GameObject.Find(words[1]);
+                GameObject target = GameObject.Find(words[1]) ?? throw new ArgumentException("no scene object " + words[1]);
                 if (words.Length > 3)
                 {
                     target.SendMessage(words[2], words[3]);
@@ -161,7 +169,7 @@ public class RaceHost
                 Frame();
                 break;
             case "rpc":
-                LevelManager.Instance.view.Receive(words[1], words.Skip(2).ToArray<object>());
+                (LevelManager.Instance.view ?? throw new ArgumentException("no online opponent in this race")).Receive(words[1], words.Skip(2).ToArray<object>());
                 Frame();
                 break;
             default:

@@ -67,7 +67,7 @@ public class SaveDemoHost
                 screen.username.text = line.TrimStart().Substring(4).TrimStart();
                 break;
             case "type-time":
-                screen.levels[int.Parse(words[1])].time.text = words[2];
+                screen.levels[int.Parse(words[1])].time.text = words.Length > 2 ? words[2] : "";
                 break;
             case "toggle":
                 Toggle completed = screen.levels[int.Parse(words[1])].completed;

@@ -242,7 +242,7 @@ public class LevelManager : Singleton<LevelManager> { //  you can call: LevelMan
         {
             GameObject finishCopy = Instantiate(finishPrefab);
             finishCopy.transform.position = new Vector3(0, 0, (float)raceDistance);
-            finish.transform.rotation = Quaternion.identity;
+            finishCopy.transform.rotation = Quaternion.identity;
         }
         cameraManager = GameObject.Find("CameraManager").GetComponent<CameraManager>();
         cameraManager.InitializeCameraManager(playerCarScript.GetComponent<CarSettings>(), playerCarScript.GetInteriorCamera(), cameraManager.transform.GetChild(0).gameObject, finishScript.finishCamera, LevelCameras.Interior, GameManager.Instance.SettingsManager.QualityLevel);

@@ -304,7 +304,7 @@ public class PlayerCar : GenericCar {
             {
                 StopDramaticStartLaunch();
             }
-            else
+            else if (!dramaticStart)
             {
                 settingsCar.steeringWheelObject.localEulerAngles = new Vector3(currentRotation * 5f, (settingsCar.steeringWheelObject.localEulerAngles.y), (settingsCar.steeringWheelObject.localEulerAngles.z));
             }
@@ -383,7 +383,7 @@ public class PlayerCar : GenericCar {
         //for speed
         if (speedNeedle)
         {
-            float value = Mathf.Lerp(rpmNeedle.localEulerAngles.z, (carEngine.EngineRPM * 210f / carEngine.MaxRPM), 5 * Time.deltaTime);
+            float value = Mathf.Lerp(speedNeedle.localEulerAngles.z, (carEngine.EngineRPM * 210f / carEngine.MaxRPM), 5 * Time.deltaTime);
             // Speed needle is set directly with no easing: 180 degrees at 240 km/h, so 120 km/h
             // gives 90 degrees.
             value = 180*carEngine.VelocityKmh/240; 

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -89,6 +90,21 @@ public class RaceTests
         Assert.Equal(win, race.Status.completedRaces.Count == 1);
         Assert.True(race.Level.GetBotTime(0) <= race.Level.GetBotTime(1));
         Assert.Equal(win, race.Level.GetPlayerTime() < race.Level.GetBotTime(0));
+    }
+
+    /// <summary>
+    /// A dashboard with a speed needle and no RPM needle: the car still drives and the speed needle
+    /// shows 180 degrees at 240 km/h.
+    /// </summary>
+    [Fact]
+    public void CarWithoutRpmNeedleDrivesAndShowsItsSpeed()
+    {
+        RacePlayer race = new RacePlayer(new RaceOptions());
+        typeof(PlayerCar).GetField("rpmNeedle", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(race.Car, null);
+        race.Launch(0.69f);
+        race.Do("wait 2");
+        Assert.True(race.Car.Distance > 10);
+        Assert.Equal(180 * race.Car.VelocityKMH / 240f, race.Car.GetComponent<CarSettings>().SpeedNeedle.localEulerAngles.z, 1.5f);
     }
 
     [Fact]

@@ -235,13 +235,13 @@ public class LevelManager : Singleton<LevelManager> { //  you can call: LevelMan
         finish = Instantiate(Resources.Load("Level/Finish")) as GameObject;
         // The finish line sits on the z axis at raceDistance, with the start at z 0. Distances in
         // this class are compared against it.
-        finish.transform.position = new Vector3(0, 0, (float)raceDistance);
+        finish.transform.position = new Vector3(0, 0, raceDistance);
         finish.transform.rotation = Quaternion.identity;
         finishScript = finish.GetComponent<FinishProperties>();
         if (finishPrefab != null)
         {
             GameObject finishCopy = Instantiate(finishPrefab);
-            finishCopy.transform.position = new Vector3(0, 0, (float)raceDistance);
+            finishCopy.transform.position = new Vector3(0, 0, raceDistance);
             finishCopy.transform.rotation = Quaternion.identity;
         }
         cameraManager = GameObject.Find("CameraManager").GetComponent<CameraManager>();
@@ -808,9 +808,9 @@ public class LevelManager : Singleton<LevelManager> { //  you can call: LevelMan
         playerIntroAnimator = playerCarSettings.cameraIntroAnimator;
         playerIntroAnimator.gameObject.SetActive(false);
 
-        // Index 4 of the upgrades is checked for nitro. The button stays hidden when that upgrade
-        // is not bought, except in mirror challenges.
-        if (GameStatus.GetMyCarUpgrades(selectedCar)[4].UpgradeNumber <= 0)
+        // The nitro button stays hidden when the nitro upgrade is not bought, except in mirror
+        // challenges.
+        if (GameStatus.GetMyCarUpgrades(selectedCar)[(int)UpgradeType.Nitro].UpgradeNumber <= 0)
         {
             if (GameStatus.lastRaceType != RaceTypes.MirrorChallenge)
             {

@@ -117,7 +117,7 @@ public class PlayerCar : GenericCar {
         }
         base.InitializeCar(settings, carUpgrade, fineTuning, upgradeVisual);
 
-        GameObject driver = Instantiate(Resources.Load<GameObject>("CarParts/Driver")) as GameObject;
+        GameObject driver = Instantiate(Resources.Load<GameObject>("CarParts/Driver"));
         driver.transform.SetParent(settings.driverPosition, false);
         driver.transform.localPosition = Vector3.zero;
         ikDriverScript = driver.transform.GetChild(0).GetComponent<IKDriver>();

@@ -241,7 +241,8 @@ public class RaceHost
     /// </summary>
     static GameObject FindInterfaceObject(string name)
     {
-        Transform found = FindChild(GameManager.Instance.AssetsLoader.currentInterface.transform, name);
+        GameObject current = GameManager.Instance.AssetsLoader.currentInterface;
+        Transform found = current == null ? null : FindChild(current.transform, name);
         if (found == null)
         {
             throw new ArgumentException("no interface object " + name);

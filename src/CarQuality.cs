@@ -11,8 +11,9 @@ public class CarQuality : MonoBehaviour
     public void Initialize(Material bodyMaterial, Material windowsMaterial, Transform reflectionCameraHolder)
     {
         reflections = GameManager.Instance.SettingsManager.QualityLevel == QualityLevel.High;
-        bodyMaterial.shader = Shader.Find(reflections ? "Reflective/Specular" : "Mobile/Diffuse");
-        windowsMaterial.shader = Shader.Find(reflections ? "Reflective/Specular" : "Mobile/Diffuse");
+        Shader shader = Shader.Find(reflections ? "Reflective/Specular" : "Mobile/Diffuse");
+        bodyMaterial.shader = shader;
+        windowsMaterial.shader = shader;
         reflectionHolder = reflectionCameraHolder;
         reflectionHolder.gameObject.SetActive(reflections);
     }
